@@ -212,6 +212,7 @@ namespace Braririx.test.autotest
             }
 
             if (!m_StartUploadFile
+                && !m_StartUploadSingleReport
                 && !m_StartRecord)
             {
                 Destroy(this.gameObject);

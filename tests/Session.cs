@@ -64,9 +64,13 @@ namespace Braririx.test.autotest.Tests
             return File.ReadAllText(Path.Combine(report, file));
         }
 
+        // Leaves no object behind for the next test.
         public void Dispose()
         {
             FramesUntilIdle();
+            foreach (UnityEngine.Object obj in UnityEngine.Object.FindObjectsOfType(typeof(UnityEngine.Object)))
+                UnityEngine.Object.Destroy(obj);
+            Player.RunFrame();
             m_Server.Stop();
         }
     }

@@ -21,10 +21,13 @@ namespace UnityEngine
     public static class Time
     {
         // Game time goes on by a fixed step a frame, as with Time.captureFramerate = 30.
-        internal const float k_FrameTime = 1f / 30f;
         internal static int s_FrameCount = 0;
-        internal static float s_GameTime = 0f;
         static readonly Stopwatch s_Clock = Stopwatch.StartNew();
+
+        internal static double gameTime
+        {
+            get { return s_FrameCount / 30.0; }
+        }
 
         public static int frameCount
         {

@@ -80,13 +80,13 @@ namespace UnityEngine
                 {
                     Object obj = s_PendingDestroy[i];
                     obj.m_Destroyed = true;
-                    s_Live.Remove(obj);
                     if (obj is GameObject)
                         s_PendingDestroy.AddRange(((GameObject)obj).m_Components);
                     if (obj is Component)
                         ((Component)obj).gameObject.m_Components.Remove((Component)obj);
                 }
                 s_PendingDestroy.Clear();
+                s_Live.RemoveAll(IsNull);
             }
         }
 
@@ -176,7 +176,7 @@ namespace UnityEngine
         internal IEnumerator m_Routine;
         internal string m_MethodName;
         internal object m_Wait;
-        internal float m_ResumeTime;
+        internal double m_ResumeTime;
     }
 
     public class MonoBehaviour : Component
@@ -220,17 +220,17 @@ namespace UnityEngine
             coroutine.m_Wait = coroutine.m_Routine.Current;
             WaitForSeconds wait = coroutine.m_Wait as WaitForSeconds;
             if (wait != null)
-                coroutine.m_ResumeTime = Time.s_GameTime + wait.m_Seconds;
+                coroutine.m_ResumeTime = Time.gameTime + wait.m_Seconds;
         }
 
-        // Resumes the coroutines whose wait is over: those after Update, or those waiting on the end of the frame.
+        // Resumes the coroutines whose wait is over (within a microsecond of rounding): those after Update, or those waiting on the end of the frame.
         internal void ResumeCoroutines(bool endOfFrame)
         {
             foreach (Coroutine coroutine in m_Coroutines.ToArray())
             {
                 if (!m_Coroutines.Contains(coroutine) || (coroutine.m_Wait is WaitForEndOfFrame) != endOfFrame)
                     continue;
-                if (coroutine.m_Wait is WaitForSeconds && coroutine.m_ResumeTime > Time.s_GameTime)
+                if (coroutine.m_Wait is WaitForSeconds && coroutine.m_ResumeTime > Time.gameTime + 1e-6)
                     continue;
                 try
                 {
@@ -266,7 +266,6 @@ namespace UnityEngine
         public static void RunFrame()
         {
             Time.s_FrameCount++;
-            Time.s_GameTime += Time.k_FrameTime;
             MonoBehaviour[] behaviours = (MonoBehaviour[])Object.FindObjectsOfType(typeof(MonoBehaviour));
             foreach (MonoBehaviour behaviour in behaviours)
             {

@@ -48,6 +48,7 @@ public class U3DResAnalyzer : MonoBehaviour
         resourceList.Add(new FontHelper());
         resourceList.Add(new AnimatorHelper());
         resourceList.Add(new MeshColliderHelper());
+        resourceList.Add(new ParticleSystemHelper());
 
         bIsRecording = true;
         m_RecordRootPath = path;

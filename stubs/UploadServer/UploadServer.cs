@@ -52,6 +52,7 @@ namespace UploadServer
                     return;
                 }
                 Handle(context.Request);
+                context.Request.InputStream.CopyTo(Stream.Null);
                 context.Response.StatusCode = 200;
                 context.Response.Close();
             }

@@ -20,10 +20,10 @@ namespace UnityEngine
 
     public static class Time
     {
-        // Game time goes on by a fixed step a frame, as with Time.captureFramerate = 30.
         internal static int s_FrameCount = 0;
         static readonly Stopwatch s_Clock = Stopwatch.StartNew();
 
+        // Game time goes on by a fixed 1/30 s a frame, as with Time.captureFramerate = 30.
         internal static double gameTime
         {
             get { return s_FrameCount / 30.0; }

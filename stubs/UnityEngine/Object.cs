@@ -27,11 +27,7 @@ namespace UnityEngine
 
         public string name
         {
-            get
-            {
-                Component component = this as Component;
-                return component != null ? component.gameObject.name : m_Name;
-            }
+            get { return this is Component ? ((Component)this).gameObject.name : m_Name; }
             set { m_Name = value; }
         }
 
@@ -83,7 +79,7 @@ namespace UnityEngine
                     if (obj is GameObject)
                         s_PendingDestroy.AddRange(((GameObject)obj).m_Components);
                     if (obj is Component)
-                        ((Component)obj).gameObject.m_Components.Remove((Component)obj);
+                        ((Component)obj).gameObject.m_Components.RemoveAll(IsNull);
                 }
                 s_PendingDestroy.Clear();
                 s_Live.RemoveAll(IsNull);

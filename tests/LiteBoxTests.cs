@@ -39,7 +39,7 @@ namespace Braririx.test.autotest.Tests
                 string level = SceneManager.GetActiveScene().buildIndex.ToString();
 
                 Assert.Equal(new string[] { "StartMiniPref mode 0xF80", "OnStart", "OnUpdate 1", "OnFrameEnd 1", "OnLevelWasLoaded " + level + " Cave", "OnUpdate 2", "OnFrameEnd 2", "StopMiniPref" }, StopAndReadLog(log));
-                Assert.Contains("\"n_res_mgr\":1,\"n_stack\":1,\"n_mem\":1,\"n_basic\":1,\"n_wwise\":1", File.ReadAllText(Path.Combine(Path.GetDirectoryName(log), "_base.info")));
+                Assert.Contains("\"n_res_mgr\":1,\"n_stack\":1,\"n_mem\":1,\"n_basic\":1,\"n_wwise\":1", session.Read(Path.GetDirectoryName(log), "_base.info"));
             }
         }
 

@@ -25,7 +25,7 @@ namespace Braririx.test.autotest.Tests
                 Assert.Equal(new string[] { "values", "0", "1", "2", "3", "4", "5", "6", "7", "8" }, rows.Select(row => row.Split('@')[0]));
                 Assert.Contains(rows.Skip(1), row => float.Parse(row.Split('@')[2]) >= 200 && float.Parse(row.Split('@')[4]) >= 200);
                 Assert.Equal(new string[] { "10@@battle@@CmdMove@@204800" }, File.ReadAllLines(Path.Combine(report, "NetworkDetail_1")));
-                Assert.Contains("\"network\":1", File.ReadAllText(Path.Combine(report, "_base.info")));
+                Assert.Contains("\"network\":1", session.Read(report, "_base.info"));
             }
         }
 
@@ -40,7 +40,7 @@ namespace Braririx.test.autotest.Tests
                 string report = uBoxInterface.GetLastReportPath();
 
                 Assert.False(File.Exists(Path.Combine(report, "_androidperf.tab")));
-                Assert.Contains("\"network\":0", File.ReadAllText(Path.Combine(report, "_base.info")));
+                Assert.Contains("\"network\":0", session.Read(report, "_base.info"));
             }
         }
 
@@ -62,7 +62,7 @@ namespace Braririx.test.autotest.Tests
                     Assert.Equal(new Size(1280, 720), picture.Size);
                     Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg, picture.RawFormat);
                 }
-                Assert.Contains(imei, File.ReadAllText(Path.Combine(report, "_base.info")));
+                Assert.Contains(imei, session.Read(report, "_base.info"));
             }
         }
     }

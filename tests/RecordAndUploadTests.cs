@@ -65,7 +65,7 @@ namespace Braririx.test.autotest.Tests
                 uBoxInterface.AddEvent("boss defeated");
                 uBoxInterface.StopRecord();
 
-                string events = File.ReadAllText(Path.Combine(uBoxInterface.GetLastReportPath(), "event.info"));
+                string events = session.Read(uBoxInterface.GetLastReportPath(), "event.info");
                 Assert.Equal("values\n5@@boss appears\n8@@boss defeated\n", events.Replace("\r", ""));
             }
         }
@@ -96,7 +96,7 @@ namespace Braririx.test.autotest.Tests
                 uBoxInterface.StopRecord();
 
                 Assert.Equal(first, uBoxInterface.GetLastReportPath());
-                Assert.Contains("game_id:First", File.ReadAllText(Path.Combine(first, "_base.info")));
+                Assert.Contains("game_id:First", session.Read(first, "_base.info"));
             }
         }
     }

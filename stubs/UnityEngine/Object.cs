@@ -187,8 +187,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName)
         {
-            MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            return StartCoroutine((IEnumerator)method.Invoke(this, null), methodName);
+            return StartCoroutine((IEnumerator)FindMethod(methodName).Invoke(this, null), methodName);
         }
 
         Coroutine StartCoroutine(IEnumerator routine, string methodName)
@@ -240,9 +239,15 @@ namespace UnityEngine
             }
         }
 
+        // Message and coroutine methods are found by name, private ones too.
+        MethodInfo FindMethod(string methodName)
+        {
+            return GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        }
+
         internal void SendMessage(string methodName, params object[] args)
         {
-            MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            MethodInfo method = FindMethod(methodName);
             if (method == null)
                 return;
             try

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -50,6 +51,59 @@ namespace Braririx.test.autotest.Tests
                 Assert.Equal(Path.GetFileName(local), Path.GetFileName(report));
                 Assert.Contains("data_id:" + Path.GetFileName(local), session.Read(report, "_base.info"));
                 Assert.False(Directory.Exists(local));
+            }
+        }
+
+        [Fact]
+        public void UploadAddressIsKeptWhileUBoxIsIdle()
+        {
+            using (Session session = new Session())
+            {
+                uBoxInterface.SetUploadIP("127.0.0.1", session.Port);
+                session.FramesUntilIdle();
+                uBoxInterface.StartProfiler("Game", "1.0");
+                session.Frames(10);
+                uBoxInterface.StopRecordAndUpload();
+
+                Assert.True(File.Exists(Path.Combine(session.UploadedReport(), "P1.raw")));
+            }
+        }
+
+        [Fact]
+        public void FailedUploadEndsAndKeepsTheReport()
+        {
+            using (Session session = new Session())
+            {
+                uBoxInterface.SetUploadIP("127.0.0.1", Session.FreePort());
+                uBoxInterface.StartProfiler("Game", "1.0");
+                string local = uBox.Instance.GetPath();
+                session.Frames(10);
+                uBoxInterface.StopRecordAndUpload();
+                session.FramesUntilIdle();
+
+                Assert.True(File.Exists(Path.Combine(local, "_base.info")));
+                Assert.Equal(local, uBoxInterface.GetLastReportPath());
+            }
+        }
+
+        [Fact]
+        public void LastReportIsTheLatestOfSeveral()
+        {
+            using (Session session = new Session())
+            {
+                uBoxInterface.StartProfiler("Game", "1.0");
+                string latest = uBox.Instance.GetPath();
+                session.Frames(5);
+                uBoxInterface.StopRecord();
+                for (int i = 0; i < 4; i++)
+                {
+                    string older = Path.Combine(uBox.Instance.GetRecordRootPath(), "older" + i);
+                    Directory.CreateDirectory(older);
+                    File.WriteAllText(Path.Combine(older, "_base.info"), "data_id:older");
+                    File.SetLastWriteTime(Path.Combine(older, "_base.info"), DateTime.Now.AddDays(-1 - i));
+                }
+
+                Assert.Equal(latest, uBoxInterface.GetLastReportPath());
             }
         }
 

@@ -24,13 +24,20 @@ namespace Braririx.test.autotest.Tests
         {
             Environment.SetEnvironmentVariable("UNITY_PLATFORM", platform);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Folder, "data"));
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            Port = FreePort();
             m_Server = new UploadServer.UploadServer(Port, Path.Combine(Folder, "server"));
             m_Server.ReportCompleted += (id, count) => { m_CompletedID = id; m_Completed.Set(); };
             m_Server.Start();
+        }
+
+        // A port on this machine that nothing listens on.
+        public static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         public void Frames(int count)

@@ -384,17 +384,18 @@ namespace Braririx.test.autotest
                     request.Method = "POST";
                     request.Timeout = 60 * 1000;
                     request.ContentLength = reader.Length;
-                    Stream outStream = request.GetRequestStream();
-                    int len = 0;
-                    while ((len = reader.Read(buff, 0, buff.Length)) > 0)
+                    using (Stream outStream = request.GetRequestStream())
                     {
-                        outStream.Write(buff, 0, len);
-                    }
-                    using (HttpWebResponse rsp = (HttpWebResponse)request.GetResponse())
-                    {
+                        int len = 0;
+                        while ((len = reader.Read(buff, 0, buff.Length)) > 0)
+                        {
+                            outStream.Write(buff, 0, len);
+                        }
+                        using (HttpWebResponse rsp = (HttpWebResponse)request.GetResponse())
+                        {
 
+                        }
                     }
-                    outStream.Close();
                     request.Abort();
                 }
                 return true;
@@ -409,12 +410,18 @@ namespace Braririx.test.autotest
         {
             HttpClientStat record = (HttpClientStat)obj;
             byte[] buff = new byte[8192];
-            while (record.m_upfileIndex < record.m_files.Length)
+            int failures = 0;
+            while (record.m_upfileIndex < record.m_files.Length && failures < 3)
             {
                 string file = record.m_files[record.m_upfileIndex];
                 string name = Path.GetFileName(file);
                 if (UploadFile(ChangeURL(record.m_uri, record.m_queryString, name), file, buff))
+                {
                     record.m_upfileIndex++;
+                    failures = 0;
+                }
+                else
+                    failures++;
                 Thread.Sleep(5);
             }
             record.m_finish = true;
@@ -559,12 +566,14 @@ namespace Braririx.test.autotest
             if (Directory.Exists(rootPath))
             {
                 string[] files = Directory.GetDirectories(rootPath);
+                DateTime latest = DateTime.MinValue;
                 for (int i = 0; i < files.Length; i++)
                 {
-                    if (File.Exists(string.Format("{0}/{1}", files[i], "_base.info")))
+                    string baseInfo = string.Format("{0}/{1}", files[i], "_base.info");
+                    if (File.Exists(baseInfo) && File.GetLastWriteTime(baseInfo) > latest)
                     {
+                        latest = File.GetLastWriteTime(baseInfo);
                         result = files[i];
-                        break;
                     }
                 }
             }

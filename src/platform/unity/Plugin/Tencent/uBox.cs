@@ -14,9 +14,9 @@ namespace Braririx.test.autotest
         private const String DEFALUT_SERVER_NAME = "upload_data.php";
         private const String DEFALUT_UBOX_NAME = "upload";
 
-        private string m_uploadIP = "sdk.upload.example";
-        private string m_uploadName = DEFALUT_SERVER_NAME;
-        private int m_uploadPort = 80;
+        private static string m_uploadIP = "sdk.upload.example";
+        private static string m_uploadName = DEFALUT_SERVER_NAME;
+        private static int m_uploadPort = 80;
 
         private string m_UploadUrl = "";
 
@@ -187,11 +187,14 @@ namespace Braririx.test.autotest
             }
             if (m_UploadStat != null && m_UploadStat.Finish)
             {
-                UploadPerfDataDone();
-                ShowText("Upload Finished", 2);
+                bool uploaded = m_UploadStat.FinishCount == m_UploadStat.FileCount;
+                if (uploaded)
+                    UploadPerfDataDone();
+                ShowText(uploaded ? "Upload Finished" : "Upload Failed", 2);
                 m_StartUploadFile = false;
                 m_StartUploadSingleReport = false;
-                Directory.Delete(m_RecordPath, true);
+                if (uploaded)
+                    Directory.Delete(m_RecordPath, true);
                 m_RecordPath = "";
                 m_UploadStat.m_files = null;
                 m_UploadStat.m_queryString = null;

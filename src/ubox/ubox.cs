@@ -570,9 +570,10 @@ namespace Braririx.test.autotest
                 for (int i = 0; i < files.Length; i++)
                 {
                     string baseInfo = string.Format("{0}/{1}", files[i], "_base.info");
-                    if (File.Exists(baseInfo) && File.GetLastWriteTime(baseInfo) > latest)
+                    DateTime written = File.Exists(baseInfo) ? File.GetLastWriteTime(baseInfo) : DateTime.MinValue;
+                    if (written > latest)
                     {
-                        latest = File.GetLastWriteTime(baseInfo);
+                        latest = written;
                         result = files[i];
                     }
                 }

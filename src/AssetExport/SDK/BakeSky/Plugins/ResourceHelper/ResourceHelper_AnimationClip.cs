@@ -35,11 +35,11 @@ namespace Braririx.test.autotest.Plugins
         }
         public override string ToStringProperytTableData(object objectData)
         {
-            KAnimationClip anima = (KAnimationClip)objectData;
+            KAnimationClip animationClip = (KAnimationClip)objectData;
             return string.Format(
                 "{0}@@{1}",
-                anima.frameRate,
-               anima.length
+                animationClip.frameRate,
+               animationClip.length
             );
         }
     }

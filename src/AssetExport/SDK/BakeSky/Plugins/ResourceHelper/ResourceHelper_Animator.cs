@@ -16,8 +16,8 @@ namespace Braririx.test.autotest.Plugins
         public AnimatorHelper() : base("Animator") { }
         public override void Extract()
         {
-            Animator[] skinnedMeshRenderers = (Animator[])Resources.FindObjectsOfTypeAll(typeof(Animator));
-            foreach (Animator o in skinnedMeshRenderers)
+            Animator[] animators = (Animator[])Resources.FindObjectsOfTypeAll(typeof(Animator));
+            foreach (Animator o in animators)
             {
                 float size = Profiler.GetRuntimeMemorySize(o) / 1024f;
                 int id = o.GetInstanceID();
@@ -49,13 +49,13 @@ namespace Braririx.test.autotest.Plugins
         }
         public override string ToStringProperytTableData(object objectData)
         {
-            KAnimator anira = (KAnimator)objectData;
+            KAnimator animator = (KAnimator)objectData;
             return string.Format(
                 "{0}@@{1}@@{2}@@{3}",
-                anira.isOptimizable,
-                anira.runtimeAnimatorControllerName,
-                anira.applyRootMotion,
-                anira.cullingMode
+                animator.isOptimizable,
+                animator.runtimeAnimatorControllerName,
+                animator.applyRootMotion,
+                animator.cullingMode
             );
         }
     }

@@ -41,13 +41,13 @@ namespace Braririx.test.autotest.Plugins
         }
         public override string ToStringProperytTableData(object objectData)
         {
-            KAudioClip texture = (KAudioClip)objectData;
+            KAudioClip audioClip = (KAudioClip)objectData;
             return string.Format(
                 "{0}@@{1}@@{2}@@{3}",
-                texture.length,
-                texture.channels,
-                texture.frequency,
-                texture.samples
+                audioClip.length,
+                audioClip.channels,
+                audioClip.frequency,
+                audioClip.samples
             );
         }
     }

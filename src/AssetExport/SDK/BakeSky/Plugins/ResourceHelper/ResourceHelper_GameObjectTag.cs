@@ -8,8 +8,8 @@ namespace Braririx.test.autotest.Plugins
         public GameObjectTagHelper() : base("GameObject") { }
         public override void Extract()
         {
-            GameObject[] colliderObjects = (GameObject[])Object.FindObjectsOfType(typeof(GameObject));
-            foreach (GameObject o in colliderObjects)
+            GameObject[] gameObjects = (GameObject[])Object.FindObjectsOfType(typeof(GameObject));
+            foreach (GameObject o in gameObjects)
             {
                 float size = Profiler.GetRuntimeMemorySize(o) / 1024f;
                 string tagName = o.tag;

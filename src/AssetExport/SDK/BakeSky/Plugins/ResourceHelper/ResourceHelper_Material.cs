@@ -24,32 +24,32 @@ namespace Braririx.test.autotest.Plugins
                 int id = o.GetInstanceID();
                 if (!HasExist(path, size))
                 {
-                    Texture m_mainTexture = null;
-                    Shader m_shader = o.shader;
-                    string m_mainTexturePath = null;
-                    string m_shaderPath = "null";
+                    Texture mainTexture = null;
+                    Shader shader = o.shader;
+                    string mainTexturePath = null;
+                    string shaderPath = "null";
                     try
                     {
-                         m_mainTexture = o.mainTexture;
+                         mainTexture = o.mainTexture;
                     }
                     catch
                     {
-                        m_mainTexture = null;
+                        mainTexture = null;
                     }
-                    if (m_mainTexture != null)
+                    if (mainTexture != null)
                     {
-                        m_mainTexturePath = m_mainTexture.name;
+                        mainTexturePath = mainTexture.name;
                     }
-                    if (m_shader != null)
+                    if (shader != null)
                     {
-                        m_shaderPath = m_shader.name;
+                        shaderPath = shader.name;
                     }
                     int passCount = o.passCount;
                     AddProperytTab(path, size, new KMaterial
                     {
                        passCount = passCount,
-                       mainTexture = m_mainTexturePath,
-                       shader = m_shaderPath
+                       mainTexture = mainTexturePath,
+                       shader = shaderPath
                     });
                 }
                 AddResourceRealData(path, size, id);

@@ -29,11 +29,11 @@ namespace Braririx.test.autotest.Plugins
                 if (!HasExist(path, size))
                 {
                     int trianglesCount = 0;
-                    int tangentsCountCount = 0;
+                    int tangentsCount = 0;
                     if (o.isReadable)
                     {
                         trianglesCount = o.triangles.Length;
-                        tangentsCountCount = o.tangents.Length;
+                        tangentsCount = o.tangents.Length;
                     }
 
                     int vertexCount = o.vertexCount;
@@ -59,7 +59,7 @@ namespace Braririx.test.autotest.Plugins
                     }
                     AddProperytTab(path, size, new KMesh
                     {
-                        tangentsCount = tangentsCountCount,
+                        tangentsCount = tangentsCount,
                         vertexCount = vertexCount,
                         blendShapeCount = blendShapeCount,
                         subMeshCount = subMeshCount,

@@ -35,11 +35,11 @@ namespace Braririx.test.autotest.Plugins
         }
         public override string ToStringProperytTableData(object objectData)
         {
-            KParticleSystem texture = (KParticleSystem)objectData;
+            KParticleSystem particleSystem = (KParticleSystem)objectData;
             return string.Format(
                 "{0}@@{1}",
-                texture.particleCount.ToString(),
-                texture.isAlive.ToString()
+                particleSystem.particleCount.ToString(),
+                particleSystem.isAlive.ToString()
             );
         }
     }

@@ -47,15 +47,15 @@ namespace Braririx.test.autotest.Plugins
         }
         public override string ToStringProperytTableData(object objectData)
         {
-            KTexture2D mesh = (KTexture2D)objectData;
+            KTexture2D texture = (KTexture2D)objectData;
             return string.Format(
                 "{0}@@{1}@@{2}@@{3}@@{4}@@{5}",
-                mesh.height,
-                mesh.width,
-                mesh.format.ToString(),
-                mesh.mipmapCount,
-                mesh.anisoLevel,
-                mesh.filterMode.ToString()
+                texture.height,
+                texture.width,
+                texture.format.ToString(),
+                texture.mipmapCount,
+                texture.anisoLevel,
+                texture.filterMode.ToString()
             );
         }
     }

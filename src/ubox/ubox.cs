@@ -184,7 +184,7 @@ namespace Braririx.test.autotest
         {
             long totalCpuTime = this.GetCpuTotalTime();
             long processCpuTime = this.GetProcessCpuTime(pid);
-            float ret = ((float)(processCpuTime - m_lastProcessCpuTime)) * 100f / (totalCpuTime - m_lastTotalCpuTime);
+            float ret = (processCpuTime - m_lastProcessCpuTime) * 100f / (totalCpuTime - m_lastTotalCpuTime);
 
             m_lastTotalCpuTime = totalCpuTime;
             m_lastProcessCpuTime = processCpuTime;

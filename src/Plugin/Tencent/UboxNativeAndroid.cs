@@ -27,7 +27,7 @@ public class UboxNativeAndroid
          string config = "MODE=" + mode + ",MONOSOPATH=" + mono_so_path + ",SNAPSHOT_PATH=" + report_output_path;
          try
          {
-            int module = start_entry_block(config);
+            start_entry_block(config);
             s_is_inited = true;
          }
          catch(Exception e)

@@ -150,9 +150,7 @@ namespace Braririx.test.autotest
 
 		private static string GetCurrentLevelName()
 		{
-			string _maplevel = "";
-			_maplevel = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
-			return _maplevel;
+			return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 		}
 
 		private static string GetAppPackageName()

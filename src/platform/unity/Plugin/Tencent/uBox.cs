@@ -747,8 +747,7 @@ namespace Braririx.test.autotest
         }
         public string GetVersion()
         {
-            string version = "2.4";
-            return version;
+            return "2.4";
         }
 
         public string GetLastCommitMessage()

@@ -635,11 +635,11 @@ namespace Braririx.test.autotest
         string message;
         int size;
 
-        public NetMessage(string tags, string message, int sizes)
+        public NetMessage(string tag, string message, int size)
         {
-            tag = tags;
+            this.tag = tag;
             this.message = message;
-            this.size = sizes;
+            this.size = size;
         }
 
         public string Tag

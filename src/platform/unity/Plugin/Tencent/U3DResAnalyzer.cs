@@ -63,6 +63,7 @@ public class U3DResAnalyzer : MonoBehaviour
     {
         while (true)
         {
+            bool bRecording = bIsRecording;
             bool bAllCompleted = true;
             foreach(KResource res in resourceList)
             {
@@ -74,7 +75,7 @@ public class U3DResAnalyzer : MonoBehaviour
                 if (bAllCompleted && res.allDataTab.Count > 0) bAllCompleted = false;
             }
 
-            if (bAllCompleted && !bIsRecording)
+            if (bAllCompleted && !bRecording)
             {
                 break;
             }

@@ -67,10 +67,13 @@ public class U3DResAnalyzer : MonoBehaviour
             bool bAllCompleted = true;
             foreach(KResource res in resourceList)
             {
-                if (res.allDataTab.Count > 0)
+                lock (res.allDataTab)
                 {
-                    res.SaveRealDataTable(res.allDataTab[0]);
-                    res.allDataTab.RemoveAt(0);
+                    if (res.allDataTab.Count > 0)
+                    {
+                        res.SaveRealDataTable(res.allDataTab[0]);
+                        res.allDataTab.RemoveAt(0);
+                    }
                 }
                 if (bAllCompleted && res.allDataTab.Count > 0) bAllCompleted = false;
             }

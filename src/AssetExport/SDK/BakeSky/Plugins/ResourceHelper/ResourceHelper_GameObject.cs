@@ -105,7 +105,10 @@ namespace Braririx.test.autotest.Plugins
 
             if (dataTable == null || dataTable.Count <= 0)
                 return;
-            allDataTab.Add(dataTable);
+            lock (allDataTab)
+            {
+                allDataTab.Add(dataTable);
+            }
             dataTab = null;
         }
         public void SaveRealDataTable(List<object> dataTable)

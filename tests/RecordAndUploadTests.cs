@@ -41,15 +41,17 @@ namespace Braririx.test.autotest.Tests
                 session.Frames(10);
                 uBoxInterface.StopRecord();
                 session.FramesUntilIdle();
-                string local = uBoxInterface.GetLastReportPath();
-                Assert.True(File.Exists(Path.Combine(local, "P1.raw")));
+                string recorded = uBoxInterface.GetLastReportPath();
+                Assert.True(File.Exists(Path.Combine(recorded, "P1.raw")));
+                string local = Path.Combine(session.Folder, "Arena & Boss+1=2");
+                Directory.Move(recorded, local);
 
                 uBoxInterface.SetUploadIP("127.0.0.1", session.Port);
                 uBoxInterface.UploadReport(local);
                 string report = session.UploadedReport();
 
                 Assert.Equal(Path.GetFileName(local), Path.GetFileName(report));
-                Assert.Contains("data_id:" + Path.GetFileName(local), session.Read(report, "_base.info"));
+                Assert.Contains("data_id:" + Path.GetFileName(recorded), session.Read(report, "_base.info"));
                 Assert.False(Directory.Exists(local));
             }
         }
@@ -78,11 +80,32 @@ namespace Braririx.test.autotest.Tests
                 uBoxInterface.StartProfiler("Game", "1.0");
                 string local = uBox.Instance.GetPath();
                 session.Frames(10);
+                TextWriter stderr = Console.Error;
+                StringWriter errors = new StringWriter();
+                Console.SetError(errors);
                 uBoxInterface.StopRecordAndUpload();
                 session.FramesUntilIdle();
+                Console.SetError(stderr);
 
                 Assert.True(File.Exists(Path.Combine(local, "_base.info")));
                 Assert.Equal(local, uBoxInterface.GetLastReportPath());
+                Assert.Contains("refused", errors.ToString());
+            }
+        }
+
+        [Fact]
+        public void UploadOfRecordWithoutItsDataDeletesIt()
+        {
+            using (Session session = new Session())
+            {
+                uBoxInterface.SetUploadIP("127.0.0.1", session.Port);
+                uBoxInterface.StartProfiler("Game", "1.0");
+                string local = uBox.Instance.GetPath();
+                uBoxInterface.StopRecordAndUpload();
+                session.FramesUntilIdle();
+
+                Assert.False(Directory.Exists(local));
+                Assert.False(Directory.Exists(Path.Combine(session.Folder, "server")));
             }
         }
 

@@ -28,6 +28,9 @@ namespace Braririx.test.autotest.Tests
                 Texture2D large = Texture("Stone", 64);
                 GameObject sparks = new GameObject("Sparks");
                 sparks.AddComponent<ParticleSystem>().Emit(10);
+                SkinnedMeshRenderer hero = new GameObject("Hero").AddComponent<SkinnedMeshRenderer>();
+                hero.sharedMesh = new Mesh();
+                hero.sharedMesh.vertices = new Vector3[4];
                 uBoxInterface.StartResAnalyzer("Game", "1.0");
                 session.Frames(20);
                 Texture2D late = Texture("Grass", 32);
@@ -39,6 +42,7 @@ namespace Braririx.test.autotest.Tests
                 Assert.Equal(new string[] { "values", "Stone@@4@@32@@32@@RGBA32@@1@@1@@Bilinear", "Grass@@4@@32@@32@@RGBA32@@1@@1@@Bilinear", "Stone@@16@@64@@64@@RGBA32@@1@@1@@Bilinear" }, Lines(report, "Texture2DTable"));
                 Assert.Equal(new string[] { "values", "0@@Stone@@4@@" + small.GetInstanceID(), "0@@Stone@@16@@" + large.GetInstanceID(), "14@@Stone@@4@@" + small.GetInstanceID(), "14@@Stone@@16@@" + large.GetInstanceID(), "29@@Stone@@4@@" + small.GetInstanceID(), "29@@Stone@@16@@" + large.GetInstanceID(), "29@@Grass@@4@@" + late.GetInstanceID() }, Lines(report, "Texture2D_1"));
                 Assert.Equal(new string[] { "values", "Sparks@@0.5507813@@10@@True" }, Lines(report, "ParticleSystemTable"));
+                Assert.EndsWith("@@" + hero.GetInstanceID() + "@@4", Lines(report, "SkinnedMeshes_1")[1]);
             }
         }
 

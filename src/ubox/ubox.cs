@@ -286,9 +286,12 @@ namespace Braririx.test.autotest
         {
             try
             {
-                m_sw.Flush();
-                m_sw.Close();
-                m_sw = null;
+                if (m_sw != null)
+                {
+                    m_sw.Flush();
+                    m_sw.Close();
+                    m_sw = null;
+                }
                 osData.Uninit();
             }
             catch
@@ -298,7 +301,7 @@ namespace Braririx.test.autotest
         }
         public void Record(int frame)
         {
-            if (osData == null || m_path == null) return;
+            if (osData == null || m_path == null || m_sw == null) return;
             try
             {
                 long recv = osData.GetUidRxBytes(uid);
@@ -365,10 +368,10 @@ namespace Braririx.test.autotest
         {
             System.Text.StringBuilder str = new System.Text.StringBuilder();
             str.Append(url);
-            str.Append(string.Format("?file_name={0}", Uri.EscapeUriString(fileName)));
+            str.Append(string.Format("?file_name={0}", Uri.EscapeDataString(fileName)));
             for (int i = 0; i < queryString.AllKeys.Length; ++i)
             {
-                str.Append(string.Format("&{0}={1}", Uri.EscapeUriString(queryString.AllKeys[i]), Uri.EscapeUriString(queryString[i])));
+                str.Append(string.Format("&{0}={1}", Uri.EscapeDataString(queryString.AllKeys[i]), Uri.EscapeDataString(queryString[i])));
             }
             str.Append(string.Format("&send_index={0}", uBox.m_UploadStat.FinishCount + 1));
             return new System.Uri(str.ToString());
@@ -400,8 +403,9 @@ namespace Braririx.test.autotest
                 }
                 return true;
             }
-            catch
+            catch (Exception e)
             {
+                Debug.LogError(e.Message);
             }
 
             return false;
@@ -434,7 +438,7 @@ namespace Braririx.test.autotest
         {
             try
             {
-                m_PostWebclient.UploadValuesAsync(new Uri(urlString), "POST", new System.Collections.Specialized.NameValueCollection());
+                new WebClient().UploadValuesAsync(new Uri(urlString), "POST", new System.Collections.Specialized.NameValueCollection());
             }
             catch { }
         }
@@ -448,7 +452,7 @@ namespace Braririx.test.autotest
                 str.Append("?");
                 for (int i = 0; i < values.AllKeys.Length; ++i)
                 {
-                    str.Append(string.Format("{0}={1}", Uri.EscapeUriString(values.AllKeys[i]), Uri.EscapeUriString(values[i])));
+                    str.Append(string.Format("{0}={1}", Uri.EscapeDataString(values.AllKeys[i]), Uri.EscapeDataString(values[i])));
                     if (i < values.AllKeys.Length - 1)
                     {
                         str.Append("&");

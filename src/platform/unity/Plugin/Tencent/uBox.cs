@@ -170,6 +170,7 @@ namespace Braririx.test.autotest
             if (!m_SrcDataCheck && m_StartUploadFile)
             {
                 m_SrcDataCheck = true;
+                m_StartUploadFile = false;
                 ShowText("本次测试数据异常，请重新进行测试", 5);
                 DeleteRootPathDir();
                 return;
@@ -397,9 +398,10 @@ namespace Braririx.test.autotest
             if (m_StartUploadFile || m_StartUploadSingleReport)
                 return;
 
+            bool recording = m_StartRecord;
             StopRecord();
 
-            if(m_SrcDataCheck)
+            if(m_SrcDataCheck || recording)
             {
                 SetUploadInfo(compress, internet);
 

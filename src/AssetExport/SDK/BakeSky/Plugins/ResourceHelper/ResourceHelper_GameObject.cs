@@ -172,12 +172,13 @@ namespace Braririx.test.autotest.Plugins
             else if (objec is KSkinnedMesh)
             {
                 KSkinnedMesh data = (KSkinnedMesh)objec;
-                return string.Format("{0}@@{1}@@{2}@@{3}@@{4}",
+                return string.Format("{0}@@{1}@@{2}@@{3}@@{4}@@{5}",
                     data.frame,
                     data.objectName,
                     data.meshName,
                     data.meshSize,
-                    data.instanceID
+                    data.instanceID,
+                    data.vertexCount
                 );
             }
             else if (objec is KGameObject)

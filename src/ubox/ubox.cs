@@ -433,7 +433,6 @@ namespace Braririx.test.autotest
             System.GC.Collect();
             Debug.Log("传输完成");
         }
-        static WebClient m_PostWebclient = new WebClient();
         public static void UploadValues(string urlString)
         {
             try
